@@ -227,8 +227,8 @@ namespace PrimaryInterOp.xedit
 		}
 
 		/// <summary>
-		/// Completes the pending transfers as the controller would: each buffer arrives, becomes the
-		/// current one and is reported with TransferCompleteEx.
+		/// Completes the pending transfers as the controller would: each buffer arrives, is reported
+		/// with TransferCompleteEx and becomes the current one.
 		/// </summary>
 		public void CompleteTransfers()
 		{
@@ -237,8 +237,8 @@ namespace PrimaryInterOp.xedit
 			foreach (Buffer buffer in done)
 			{
 				if (Find(buffer.Name) < 0) buffers.Add(buffer);
-				Select(Find(buffer.Name));
 				if (sink != null) sink.TransferCompleteEx(buffer.Transfer, buffer.Name);
+				Select(Find(buffer.Name));
 			}
 		}
 
