@@ -76,8 +76,7 @@ namespace BelneVel.KRCModel
 			{
 				return path;
 			}
-			string rest = path.Substring(colon + 1).Replace('\\', '/').TrimStart('/');
-			return Path.Combine(folder, rest.Replace('/', Path.DirectorySeparatorChar));
+			return Path.Combine(folder, path.Substring(colon + 1).Replace('\\', '/').TrimStart('/'));
 		}
 
 		public ArrayList MessageList

@@ -249,21 +249,27 @@ namespace BelneVel.PlugIn.XEditor
 	/// <summary>
 	/// A parameter list handed over by the control; the strings go back to it.
 	/// </summary>
-	public class GetActualParamsEventArgs : EventArgs
+	public class ParamListEventArgs : EventArgs
 	{
 		string structureList;
 		string handle;
-		bool flag;
-		public GetActualParamsEventArgs(string structureList, string handle, bool flag) { this.structureList = structureList; this.handle = handle; this.flag = flag; }
+		public ParamListEventArgs(string structureList, string handle) { this.structureList = structureList; this.handle = handle; }
 		public string StructureList { get { return structureList; } set { structureList = value; } }
 		public string Handle { get { return handle; } set { handle = value; } }
-		public bool ChangedOnly { get { return flag; } }
 	}
 
-	public class HideParamListEventArgs : GetActualParamsEventArgs
+	public class GetActualParamsEventArgs : ParamListEventArgs
 	{
-		public HideParamListEventArgs(string structureList, string handle, bool undo) : base(structureList, handle, undo) { }
-		public bool Undo { get { return ChangedOnly; } }
+		bool changedOnly;
+		public GetActualParamsEventArgs(string structureList, string handle, bool changedOnly) : base(structureList, handle) { this.changedOnly = changedOnly; }
+		public bool ChangedOnly { get { return changedOnly; } }
+	}
+
+	public class HideParamListEventArgs : ParamListEventArgs
+	{
+		bool undo;
+		public HideParamListEventArgs(string structureList, string handle, bool undo) : base(structureList, handle) { this.undo = undo; }
+		public bool Undo { get { return undo; } }
 	}
 
 	public class FullEditFileNameChangedEventArgs : EventArgs

@@ -6,6 +6,7 @@ using System.Collections;
 using System.IO;
 using System.Runtime.InteropServices;
 using BelneVel.AxWrapper;
+using BelneVel.PlugIn.XEditor;
 
 namespace PrimaryInterOp.xedit
 {
@@ -139,10 +140,6 @@ namespace PrimaryInterOp.xedit
 	[Guid("6a298efa-145d-11cf-a7ed-0020af468f81")]
 	public class XeditControl : _DXedit
 	{
-		// Transfer notifications, as the control numbers them.
-		const short RetrieveComplete = 0;
-		const short NewComplete = 1;
-
 		class Buffer
 		{
 			public string Name;
@@ -242,26 +239,27 @@ namespace PrimaryInterOp.xedit
 			}
 		}
 
-		short Queue(string name, int editMode, short transfer)
+		void Queue(string name, int editMode, Notify transfer)
 		{
 			Buffer buffer = new Buffer();
 			buffer.Name = name;
 			buffer.EditMode = (short)editMode;
-			buffer.Transfer = transfer;
+			buffer.Transfer = (short)transfer;
 			buffer.Lines = File.Exists(name) ? new ArrayList(File.ReadAllLines(name)) : new ArrayList();
 			pending.Add(buffer);
-			return 1;
 		}
 
 		public short OpenBufferEx(string name, int editMode, short cursorSatz, short cursorColumn, int openMode)
 		{
-			return Queue(name, editMode, RetrieveComplete);
+			Queue(name, editMode, Notify.RetrieveComplete);
+			return 1;
 		}
 
 		public bool NewFile()
 		{
 			newFiles++;
-			return Queue("NEW" + newFiles + ".SRC", 0, NewComplete) == 1;
+			Queue("NEW" + newFiles + ".SRC", (int)EditModes.CanEdit, Notify.NewComplete);
+			return true;
 		}
 
 		public void CloseBuffer(bool bSave)
