@@ -141,16 +141,8 @@ namespace BelneVel.KRCModel
 
 	public class KRCException : Exception
 	{
-		InfoMessage info;
-
 		public KRCException(InfoMessage info) : base(info.ToString())
 		{
-			this.info = info;
-		}
-
-		public InfoMessage Info
-		{
-			get { return info; }
 		}
 	}
 }
@@ -166,16 +158,6 @@ namespace BelneVel.KRCModel.Elements
 		{
 			this.key = key;
 			this.arguments = arguments;
-		}
-
-		public string Key
-		{
-			get { return key; }
-		}
-
-		public string[] Arguments
-		{
-			get { return arguments; }
 		}
 
 		public override string ToString()
@@ -199,11 +181,6 @@ namespace BelneVel.KRCModel.Elements
 		{
 			this.answers = answers;
 			this.handler = handler;
-		}
-
-		public string[] Answers
-		{
-			get { return answers; }
 		}
 
 		/// <summary>
