@@ -272,7 +272,6 @@ namespace PrimaryInterOp.xedit
 			}
 			buffers.RemoveAt(current);
 			current = -1;
-			selectionStart = 0;
 			if (buffers.Count > 0) Select(buffers.Count - 1);
 		}
 
