@@ -212,6 +212,7 @@ namespace PrimaryInterOp.xedit
 				current = number;
 				selectionStart = 0;
 				if (sink != null) sink.NewActiveBuffer(Current.Name, (short)number);
+				IWantANewSoftkeybarNow();
 			}
 		}
 
@@ -273,6 +274,7 @@ namespace PrimaryInterOp.xedit
 			buffers.RemoveAt(current);
 			current = -1;
 			if (buffers.Count > 0) Select(buffers.Count - 1);
+			else IWantANewSoftkeybarNow();
 		}
 
 		public short NumberOfBuffers { get { return (short)buffers.Count; } }

@@ -155,22 +155,18 @@ namespace BelneVel.AxXeditLib.Tests
 			using (Host host = new Host())
 			{
 				host.Open("A.SRC", "F");
-				host.Xedit.IWantANewSoftkeybarNow();
 				Assert.Equal("MENU/mXEd XEDIT/SKB_FULL", host.Xedit.MenuBar + " " + host.Xedit.SoftKeyBar);
 				host.Open("B.DAT", "F");
-				host.Xedit.IWantANewSoftkeybarNow();
 				Assert.Equal("MENU/mXEdDat XEDIT/SKB_DATFILE", host.Xedit.MenuBar + " " + host.Xedit.SoftKeyBar);
 				host.Robot.ModeOperation = OperationModes.Ext;
 				Assert.Equal("MENU/mXEdExtDat XEDIT/SKB_FULL_EXT", host.Xedit.MenuBar + " " + host.Xedit.SoftKeyBar);
 				host.Robot.ModeOperation = OperationModes.T1;
 				host.Open("C.TXT", "R");
-				host.Xedit.IWantANewSoftkeybarNow();
 				Assert.Equal("MENU/mXEdReadOnly XEDIT/SKB_ASCII_TEXT", host.Xedit.MenuBar + " " + host.Xedit.SoftKeyBar);
 				host.Robot.Interpreters[InterpreterTypes.CoInterpreter].ProgramState = ProStates.Running;
-				host.Load("P.SRC", EditModes.EditOnlyDirectMemory);
 				host.Xedit.DebugMode = DebugModes.ReadOnly;
+				host.Load("P.SRC", EditModes.EditOnlyDirectMemory);
 				host.Sink.PROModeChanged(1);
-				host.Xedit.IWantANewSoftkeybarNow();
 				Assert.Equal("MENU/mXEdSel XEDIT/SKB_READONLY_DIRECT_SEL", host.Xedit.MenuBar + " " + host.Xedit.SoftKeyBar);
 			}
 		}
