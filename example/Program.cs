@@ -2,6 +2,7 @@
 // makes the model and the robot, connects a new XEDIT, and runs one line of standard input after
 // the other, printing what each changed.
 using System;
+using System.Collections;
 using System.IO;
 using BelneVel.AxXeditLib;
 using BelneVel.KRCModel;
@@ -20,6 +21,7 @@ namespace BelneVel.Example
 		static XEDIT xedit;
 		static string[] shown = new string[5];
 		static int messagesShown;
+		static int callsShown;
 
 		/// <summary>
 		/// Example.exe [folder mapped to KRC:] [settings folder]
@@ -107,6 +109,11 @@ namespace BelneVel.Example
 			{
 				object message = model.MessageList[messagesShown];
 				Console.WriteLine(((message is DialogMessage) ? "dialog: " : "message: ") + message);
+			}
+			ArrayList calls = ((XeditControl)xedit.GetOcx()).Calls;
+			for (; callsShown < calls.Count; callsShown++)
+			{
+				Console.WriteLine("control: " + calls[callsShown]);
 			}
 			PrintChange(0, "menu bar", xedit.MenuBar);
 			PrintChange(1, "softkey bar", xedit.SoftKeyBar);
