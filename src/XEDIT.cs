@@ -1533,10 +1533,10 @@ namespace BelneVel.AxXeditLib
       // Aufruf PrintBuffer;<FileName>
       PrintFlags flags = PrintFlags.NoFlags;
 
-      // If the first argument is not a flag value, the NoFlags number is put in front so that
-      // index 0 always holds the flags. For example, {"A.SRC","B.SRC"} becomes
+      // If there is no argument or the first one is not a flag value, the NoFlags number is put
+      // in front so that index 0 always holds the flags. For example, {"A.SRC","B.SRC"} becomes
       // {"<NoFlags>","A.SRC","B.SRC"}, and PrintFiles then copies the two names from index 1.
-      if ((arguments.Length > 0) && (!IsInPrintFlags(arguments[0], out flags)))
+      if ((arguments.Length == 0) || (!IsInPrintFlags(arguments[0], out flags)))
       {
         string[] cmdArgs = new String[arguments.Length + 1];
         Array.Copy(arguments, 0, cmdArgs, 1, arguments.Length);

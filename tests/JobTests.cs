@@ -145,7 +145,9 @@ namespace BelneVel.AxXeditLib.Tests
 				host.Run("PrintFiles", "A.SRC", "B.SRC");
 				host.Reply("No");
 				host.Run("PrintFiles", "OpendLinesOnly", "C.SRC");
-				Assert.Equal("InitOCX|PrintFile 0|PrintFiles A.SRC;B.SRC 0|PrintFiles C.SRC 0", host.Calls);
+				host.Run("PrintFiles");
+				host.Reply("No");
+				Assert.Equal("InitOCX|PrintFile 0|PrintFiles A.SRC;B.SRC 0|PrintFiles C.SRC 0|PrintFiles  0", host.Calls);
 			}
 		}
 
