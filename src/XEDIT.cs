@@ -82,7 +82,7 @@ namespace BelneVel.AxXeditLib
 
     #region constructor...
 
-    public XEDIT():this(0, (CmdBarMode)512)
+    public XEDIT():this(DispMode.Hidden, (CmdBarMode)512)
 		{
 		}
       
