@@ -1400,7 +1400,7 @@ namespace BelneVel.AxXeditLib
       }
       if (bufferClosedEvent != null)
       {
-        BufferClosedEventArgs args = new BufferClosedEventArgs(fileName, editMode, (short)0, changed);
+        BufferClosedEventArgs args = new BufferClosedEventArgs(fileName, editMode, 0, changed);
         bufferClosedEvent(this, args);
       }
     }
@@ -1500,7 +1500,7 @@ namespace BelneVel.AxXeditLib
       // If OpendLinesOnly is not set, or there are no flags at all, the user is asked about open
       // folds and the dialog does the printing. Only an explicit OpendLinesOnly goes straight to
       // print.
-      if ((((int)flags & (int)PrintFlags.OpendLinesOnly) != (int)PrintFlags.OpendLinesOnly) || (flags == PrintFlags.NoFlags))
+      if (((flags & PrintFlags.OpendLinesOnly) != PrintFlags.OpendLinesOnly) || (flags == PrintFlags.NoFlags))
       {
         userDialogs.PrintWithOpendFolds(fileList, flags);
         return;
@@ -1515,7 +1515,7 @@ namespace BelneVel.AxXeditLib
 
       // If MarkedLines is not requested and text is selected, the user decides whether to print
       // only the selection. Otherwise the whole buffer is printed.
-      if ((((int)flags & (int)PrintFlags.MarkedLines) != (int)PrintFlags.MarkedLines) || flags == PrintFlags.NoFlags)
+      if (((flags & PrintFlags.MarkedLines) != PrintFlags.MarkedLines) || flags == PrintFlags.NoFlags)
       {
         if (TextSelected)
         {
@@ -1834,7 +1834,7 @@ namespace BelneVel.AxXeditLib
 
       if (transferCompleteExEvent != null)
       {
-        TransferCompleteExEventArgs args = new TransferCompleteExEventArgs((Notify) typ, name);
+        TransferCompleteExEventArgs args = new TransferCompleteExEventArgs(notify, name);
         transferCompleteExEvent(this, args);
       }
     }
