@@ -1231,8 +1231,7 @@ namespace BelneVel.AxXeditLib
       // only from NoDebug.
       if (oba.EditMode == EditModes.EditOnlyDirectMemory)
       {
-        string currentBufferName = BufferName;
-        if (EditorFile.CompareKRCFileName(currentBufferName, oba.FullName) == 0)
+        if (EditorFile.CompareKRCFileName(BufferName, oba.FullName) == 0)
         {
           SelectBuffer(oba.FullName);
           if (DebugMode == DebugModes.NoDebug)
