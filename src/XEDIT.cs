@@ -2429,6 +2429,6 @@ namespace BelneVel.AxXeditLib
     }
 
     #endregion
+    #endregion
   }
 }
-#endregion
